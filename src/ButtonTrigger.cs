@@ -1,0 +1,61 @@
+using UnityEngine;
+
+public class ButtonTrigger : MonoBehaviour, ITrigger
+{
+    [SerializeField] private AudioSource audioSource;
+    [SerializeField] private AudioClip buttonDownClip;
+    [SerializeField] private AudioClip buttonUpClip;
+    public GameObject normal;
+    public GameObject pressed;
+    /// <summary>
+    /// Count of colliders inside; the button stays pressed until the last one leaves.
+    /// </summary>
+    protected int collideredObjects;
+    public bool isPressed { get; protected set; }
+
+    // Start is called before the first frame update
+    void Start() {
+        ResetHandler();
+        LevelLooper.AddResetHandler(new LevelLooper.ResetHandler(ResetHandler));
+    }
+
+    // Update is called once per frame
+    void Update() {
+        
+    }
+    void OnTriggerEnter(Collider collision) {
+        // Visuals and the down sound change only for the first body in.
+        if(collideredObjects == 0) {
+            pressed.SetActive(true);
+            normal.SetActive(false);
+            isPressed = true;
+            if(audioSource && buttonDownClip) {
+                audioSource.PlayOneShot(buttonDownClip);
+            }
+        }
+        collideredObjects++;
+    }
+    void OnTriggerExit(Collider other) {
+        collideredObjects--;
+        // Only the last body out releases the button and plays the up sound.
+        if(collideredObjects == 0) {
+            normal.SetActive(true);
+            pressed.SetActive(false);
+            isPressed = false;
+            if(audioSource && buttonUpClip) {
+                audioSource.PlayOneShot(buttonUpClip);
+            }
+        }
+    }
+
+    /// <summary>
+    /// Runs at Start and on every level loop, clearing the count so bodies from the previous run
+    /// don't hold the button down.
+    /// </summary>
+    public void ResetHandler() {
+        normal.SetActive(true);
+        pressed.SetActive(false);
+        collideredObjects = 0;
+        isPressed = false;
+    }
+}
