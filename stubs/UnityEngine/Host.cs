@@ -117,6 +117,7 @@ namespace UnityEngine {
       scenes[aName]();
       building = false;
       objects.ToList().ForEach(Wake);
+      StartAll();
     }
 
     /// <summary>
@@ -139,21 +140,25 @@ namespace UnityEngine {
       aObject.transform.children.ToList().ForEach(aChild => Wake(aChild.gameObject));
     }
 
-    /// <summary>
-    /// Start goes first, to every enabled component that has not had it, including those that
-    /// another Start creates.
-    /// </summary>
     private static void Broadcast(string aMessage) {
+      StartAll();
+      foreach (MonoBehaviour b in Behaviours()) {
+        if (b && b.enabled && b.gameObject.activeInHierarchy) {
+          Call(b, aMessage);
+        }
+      }
+    }
+
+    /// <summary>
+    /// Start, to every enabled component that has not had it, including those that another Start
+    /// creates; before each message and once a scene is loaded.
+    /// </summary>
+    private static void StartAll() {
       List<MonoBehaviour> pending;
       while ((pending = Behaviours().Where(aB => !aB.started).ToList()).Count > 0) {
         foreach (MonoBehaviour b in pending) {
           b.started = true;
           Call(b, "Start");
-        }
-      }
-      foreach (MonoBehaviour b in Behaviours()) {
-        if (b && b.enabled && b.gameObject.activeInHierarchy) {
-          Call(b, aMessage);
         }
       }
     }
