@@ -22,7 +22,8 @@ public static class Scenes {
   }
 
   /// <summary>
-  /// Every piece is reached from the spawn (0, 0, 0) by walking; forward is +z, right is +x.
+  /// Every piece is reached from the spawn (0, 0, 0) by walking; forward is +z, right is +x. The
+  /// floor ends at z 20, so the boost pad launches the player off its far edge.
   /// </summary>
   public static void Level1() {
     Level();
@@ -42,7 +43,7 @@ public static class Scenes {
   /// music and the pause screen.
   /// </summary>
   public static void Level() {
-    Box(Obj("Floor", new Vector3(0, -0.5f, 0)), new Vector3(80, 1, 80), false);
+    Box(Obj("Floor", new Vector3(0, -0.5f, 5)), new Vector3(40, 1, 30), false);
     Obj("Main Camera", new Vector3(0, 12, -14)).AddComponent<Camera>().tag = "MainCamera";
     CameraManager cameras = Add<CameraManager>(Obj("Cameras", Vector3.zero),
         "staticCam", Obj("StaticCam", new Vector3(0, 12, -14)).AddComponent<CinemachineVirtualCamera>(),
