@@ -15,6 +15,7 @@ using Object = UnityEngine.Object;
 public static class Scenes {
   private static TMP_Text countdown;
   private static TMP_Text loops;
+  private static GameObject overlay;
 
   public static void Register() {
     Host.AddScene("Level1", Level1);
@@ -64,7 +65,7 @@ public static class Scenes {
         "hellos", Clips("hello1", "hello2", "hello3"), "warps", Clips("warp1", "warp2"),
         "spawns", Clips("spawn1", "spawn2", "spawn3"));
     Obj("Music", Vector3.zero).AddComponent<MusicPlayer>();
-    GameObject overlay = Obj("PauseOverlay", Vector3.zero);
+    overlay = Obj("PauseOverlay", Vector3.zero);
     overlay.SetActive(false);
     Add<PauseScreen>(Obj("PauseScreen", Vector3.zero), "activeOnPause", overlay);
   }
@@ -249,7 +250,7 @@ public static class Scenes {
         || aA.GetComponent<BouncePadTrigger>() || aA.GetComponent<FloatPadTrigger>() || aA.GetComponent<GateController>())
         .Select(aA => aA.name + (aA.isAllTriggersActive ? ":armed" : ":off")));
     s.Add("| camera:" + Object.FindObjectsOfType<CinemachineVirtualCamera>().FirstOrDefault()?.name);
-    s.Add(Time.timeScale == 0 ? "paused" : "running");
+    s.Add(overlay.activeSelf ? "paused" : "running");
     return string.Join(" ", s);
   }
 }
