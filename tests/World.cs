@@ -40,13 +40,15 @@ static class World {
   }
 
   /// <summary>
-  /// Steps until aDone, for at most 1000 frames.
+  /// Steps until aDone, for at most 1000 frames, and gives the frames stepped.
   /// </summary>
-  public static void StepUntil(Func<bool> aDone) {
-    for (int frame = 0; !aDone(); frame++) {
+  public static int StepUntil(Func<bool> aDone) {
+    int frame = 0;
+    for (; !aDone(); frame++) {
       Assert.True(frame < 1000, "not done after 1000 frames");
       Host.Step(1);
     }
+    return frame;
   }
 
   /// <summary>
