@@ -137,6 +137,7 @@ public class JobTests {
     LockController lockGold = Object.FindObjectsOfType<LockController>().Single();
     Transform key = World.Find<KeyController>("Key").transform;
     Material glow = World.Find<MeshRenderer>("KeyModel").materials[1];
+    Host.Step(1);
     Color before = glow.GetColor("_Emission");
     World.Hold("Pickup", 1, 2);
     Assert.Equal("gold", World.player.GetComponent<KeychainController>().keyCode);
@@ -227,13 +228,13 @@ public class JobTests {
   public void GateWarpsThePlayerWaitingInsideWhenItOpensThenLoadsTheNextLevel() {
     World.Play(() => {
       ButtonTrigger button = Scenes.Button(new Vector3(3, 0, 0));
-      Scenes.Gate(new Vector3(0, 0, 2), "Level2", button.gameObject);
+      Scenes.Gate(new Vector3(0.5f, 0, 2), "Level2", button.gameObject);
       Scenes.Key("gold", new Vector3(3, 3, 0));
     });
     World.Hold("Vertical", 1, 20);
     Assert.DoesNotContain("warp", World.heard.ToString());
     World.StepUntil(() => World.heard.ToString().Contains("sound: warp"));
-    Assert.Equal(new Vector3(0, 0, 2), World.player.transform.position);
+    Assert.Equal(new Vector3(0.5f, 0, 2), World.player.transform.position);
     Assert.Equal("!", World.Find<TMP_Text>("Countdown").text);
     Host.Step(120);
     Assert.Equal("Test", SceneManager.GetActiveScene().name);
