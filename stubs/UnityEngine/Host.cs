@@ -108,10 +108,6 @@ namespace UnityEngine {
 
     private static void Load(string aName) {
       nextScene = null;
-      if (!scenes.ContainsKey(aName)) {
-        Debug.Log("Scene '" + aName + "' couldn't be loaded.");
-        return;
-      }
       sceneName = aName;
       building = true;
       scenes[aName]();

@@ -57,7 +57,7 @@ namespace UnityEngine {
     public Vector3 velocity;
     internal bool resting;
 
-    public void AddForce(Vector3 aForce, ForceMode aMode = ForceMode.Force) {
+    public void AddForce(Vector3 aForce, ForceMode aMode) {
       if (isKinematic) {
         return;
       }
