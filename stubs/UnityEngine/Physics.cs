@@ -92,7 +92,7 @@ namespace UnityEngine {
     }
 
     private float Bottom() {
-      float bottom = transform.position.y;
+      float bottom = Mathf.Infinity;
       foreach (Collider c in Solid()) {
         c.Box(out Vector3 min, out Vector3 max);
         bottom = Mathf.Min(bottom, min.y);
@@ -139,12 +139,13 @@ namespace UnityEngine {
         }
       }
       var now = new List<(Collider, Collider)>();
+      List<Rigidbody> attached = colliders.Select(aC => aC.attachedRigidbody).ToList();
       for (int i = 0; i < colliders.Count; i++) {
         for (int j = i + 1; j < colliders.Count; j++) {
           Collider a = colliders[i];
           Collider b = colliders[j];
-          Rigidbody bodyA = a.attachedRigidbody;
-          Rigidbody bodyB = b.attachedRigidbody;
+          Rigidbody bodyA = attached[i];
+          Rigidbody bodyB = attached[j];
           if ((a.isTrigger || b.isTrigger) && (bodyA || bodyB) && bodyA != bodyB && a.Overlaps(b)) {
             now.Add((a, b));
           }
