@@ -241,8 +241,7 @@ public static class Scenes {
       s.Add(c.name.Replace("(Clone)", "") + c.transform.position + " key:" + (c.keyCode ?? "-"));
     }
     s.Add("|");
-    s.AddRange(Object.FindObjectsOfType<ButtonTrigger>().Select(aB => aB.name + (aB.isPressed ? ":pressed" : ":up")));
-    s.AddRange(Object.FindObjectsOfType<PermanentButtonTrigger>().Select(aB => aB.name + (aB.isPressed ? ":pressed" : ":up")));
+    s.AddRange(Object.FindObjectsOfType<ITrigger>().Select(aB => ((Component)aB).name + (aB.isPressed ? ":pressed" : ":up")));
     s.AddRange(Object.FindObjectsOfType<DoorController>().Select(aD => aD.name + aD.transform.position));
     s.AddRange(Object.FindObjectsOfType<LockController>().Select(aL => aL.name + (aL.isLocked ? ":locked" : ":open")));
     s.AddRange(Object.FindObjectsOfType<ActivationController>().Where(aA => aA.GetComponent<BoostPadTrigger>()

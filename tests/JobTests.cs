@@ -162,11 +162,7 @@ public class JobTests {
 
   [Fact]
   public void BoostPadBoostsWhatWaitsInsideWhenItArmsThenTheBoostDecays() {
-    World.Play(() => {
-      ButtonTrigger button = Scenes.Button(new Vector3(3, 0, 0));
-      Scenes.BoostPad(Vector3.zero, button.gameObject);
-      Scenes.Key("gold", new Vector3(3, 3, 0));
-    });
+    World.PlayArmedByFallingKey(aButton => Scenes.BoostPad(Vector3.zero, aButton));
     TMP_Text arrows = World.Find<TMP_Text>("Arrows");
     Host.Step(20);
     Assert.Equal(0.1f, arrows.color.r);
@@ -206,11 +202,7 @@ public class JobTests {
 
   [Fact]
   public void FloatPadLiftsToItsHeightWhenArmedUntilTheCharacterLeaves() {
-    World.Play(() => {
-      ButtonTrigger button = Scenes.Button(new Vector3(3, 0, 0));
-      Scenes.FloatPad(new Vector3(0, 0, 2), button.gameObject);
-      Scenes.Key("gold", new Vector3(3, 3, 0));
-    });
+    World.PlayArmedByFallingKey(aButton => Scenes.FloatPad(new Vector3(0, 0, 2), aButton));
     World.Hold("Vertical", 1, 20);
     Assert.Equal(0, World.player.transform.position.y, 3);
     Host.Step(200);
@@ -226,11 +218,7 @@ public class JobTests {
 
   [Fact]
   public void GateWarpsThePlayerWaitingInsideWhenItOpensThenLoadsTheNextLevel() {
-    World.Play(() => {
-      ButtonTrigger button = Scenes.Button(new Vector3(3, 0, 0));
-      Scenes.Gate(new Vector3(0.5f, 0, 2), "Level2", button.gameObject);
-      Scenes.Key("gold", new Vector3(3, 3, 0));
-    });
+    World.PlayArmedByFallingKey(aButton => Scenes.Gate(new Vector3(0.5f, 0, 2), "Level2", aButton));
     World.Hold("Vertical", 1, 20);
     Assert.DoesNotContain("warp", World.heard.ToString());
     World.StepUntil(() => World.heard.ToString().Contains("sound: warp"));

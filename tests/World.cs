@@ -25,6 +25,17 @@ static class World {
     Host.Play("Test");
   }
 
+  /// <summary>
+  /// Plays a piece armed by a button at (3, 0, 0), which a key falling from (3, 3, 0) presses
+  /// about a second in.
+  /// </summary>
+  public static void PlayArmedByFallingKey(Action<GameObject> aPiece) {
+    Play(() => {
+      aPiece(Scenes.Button(new Vector3(3, 0, 0)).gameObject);
+      Scenes.Key("gold", new Vector3(3, 3, 0));
+    });
+  }
+
   public static RecordedCharacterController player {
     get { return Object.FindObjectsOfType<RecordedCharacterController>().Single(); }
   }
