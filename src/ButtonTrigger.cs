@@ -36,6 +36,10 @@ public class ButtonTrigger : MonoBehaviour, ITrigger
         collideredObjects++;
     }
     void OnTriggerExit(Collider other) {
+        // A body counted before the last reset leaves nothing to take off.
+        if(collideredObjects == 0) {
+            return;
+        }
         collideredObjects--;
         // Only the last body out releases the button and plays the up sound.
         if(collideredObjects == 0) {

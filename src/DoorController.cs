@@ -112,7 +112,7 @@ public class DoorController : MonoBehaviour
         if (_animation != null && _animation.Elapsed() > 0) // Reverse animation if it's already in progress
             initialOpenDuration = _animation.Elapsed(); // start from wherever it currently is
 
-        _animation = new DoorAnimation(transform.position, aDestPos, transform.rotation, aDestRot,
+        _animation = new DoorAnimation(transform.localPosition, aDestPos, transform.localRotation, aDestRot,
                                        initialOpenDuration);
     }
 
@@ -143,8 +143,8 @@ public class DoorController : MonoBehaviour
 
         if(_animation != null)
         {
-            transform.position = _animation.Position();
-            transform.rotation = _animation.Rotation();
+            transform.localPosition = _animation.Position();
+            transform.localRotation = _animation.Rotation();
 
             if (_animation.Complete())
                 _animation = null;

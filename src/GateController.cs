@@ -43,8 +43,10 @@ public class GateController : MonoBehaviour {
     // A player who enters while the gate is closed is held here and warped by EnableEffects if
     // they are still inside when it opens.
     if (!effectsEnabled) {
-      // Buffer the player until effects on
-      waitingToWarp = player;
+      // Buffer the player until effects on; other colliders keep the buffered one
+      if (player) {
+        waitingToWarp = player;
+      }
       return;
     }
 
@@ -90,7 +92,9 @@ public class GateController : MonoBehaviour {
   IEnumerator LoadNextLevelCoroutine() {
     yield return new WaitForSeconds(1f);
 
-    onLight.enabled = false;
+    if (onLight) {
+      onLight.enabled = false;
+    }
     onParticles.Stop();
     yield return new WaitForSeconds(1.5f);
     if (nextLevelName != null && nextLevelName.Length > 0) {
@@ -154,14 +158,16 @@ public class GateController : MonoBehaviour {
     }
 
     // Renderers are hidden 0.2 s later so the off animation can start while they are still
-    // visible.
+    // visible, unless the gate has opened again by then.
     StartCoroutine(DisableEffectsCoroutine());
 
   }
 
   IEnumerator DisableEffectsCoroutine() {
     yield return new WaitForSeconds(0.2f);
-    EnableRenderers(false);
+    if (!effectsEnabled) {
+      EnableRenderers(false);
+    }
   }
 
   void EnableRenderers(bool aEnabled) {

@@ -89,10 +89,15 @@ public class PermanentButtonTrigger : MonoBehaviour, ITrigger {
       return;
     }
 
-    --collideredObjects;
-    // While not pressed, this only restores the unpressed visuals.
+    // A body counted before the last reset leaves nothing to take off.
     if (collideredObjects == 0) {
-      normal.SetActive(true);
+      return;
+    }
+
+    --collideredObjects;
+    // While not pressed, this only restores the unpressed visuals of a usable or unusable button.
+    if (collideredObjects == 0) {
+      normal.SetActive(isActive);
       pressed.SetActive(false);
       isPressed = false;
     }

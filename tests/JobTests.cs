@@ -88,6 +88,12 @@ public class JobTests {
     Assert.False(button.isPressed);
     Host.Step(30);
     Assert.True(button.isPressed);
+    // A key on the button at the reset leaves it as it returns, then falls back on it.
+    World.PlayArmedByFallingKey(aButton => { });
+    button = Object.FindObjectsOfType<ButtonTrigger>().Single();
+    World.StepUntil(() => button.isPressed);
+    World.UntilReset();
+    World.StepUntil(() => button.isPressed);
   }
 
   [Fact]
@@ -95,17 +101,25 @@ public class JobTests {
     World.Play(() => {
       ButtonTrigger need = Scenes.Button(new Vector3(0, 0, 2));
       Scenes.PermanentButton(new Vector3(4, 0, 0), need.gameObject);
-      Scenes.Key("gold", new Vector3(4, 0, 0));
+      Scenes.Key("gold", new Vector3(4, 3, 0));
     });
     PermanentButtonTrigger button = Object.FindObjectsOfType<PermanentButtonTrigger>().Single();
     Host.Step(5);
     Assert.False(button.isPressed);
     Assert.True(button.inactive.activeSelf);
-    World.Hold("Vertical", 1, 20);
+    // The key falls on the button, leaves it at the reset and falls back on it.
+    World.UntilReset();
+    Host.Step(100);
+    World.Hold("Vertical", 1, 30);
     Assert.True(button.isPressed);
     World.Hold("Vertical", 1, 30);
     World.UntilReset();
     Assert.True(button.isPressed && button.pressed.activeSelf);
+    // Walked over while unusable, it still looks unusable.
+    World.Play(() => Scenes.PermanentButton(new Vector3(0, 0, 2), Scenes.Button(new Vector3(9, 0, 9)).gameObject));
+    button = Object.FindObjectsOfType<PermanentButtonTrigger>().Single();
+    World.Hold("Vertical", 1, 50);
+    Assert.True(button.inactive.activeSelf && !button.normal.activeSelf);
   }
 
   [Fact]
@@ -126,6 +140,16 @@ public class JobTests {
     Assert.Equal(new Vector3(0, 3, 8), door.position);
     World.UntilReset();
     Assert.Equal(new Vector3(0, 0, 8), door.position);
+    // Under a turned, offset parent the door still rises from where it stands.
+    World.Play(() => {
+      Transform frame = Scenes.Obj("Frame", new Vector3(5, 1, 8)).transform;
+      frame.rotation = Quaternion.Euler(0, 90, 0);
+      Scenes.Door("Door", new Vector3(1, 0, 0), null, Scenes.Button(Vector3.zero).gameObject)
+          .transform.SetParent(frame, false);
+    });
+    door = World.Find<DoorController>("Door").transform;
+    Host.Step(50);
+    Assert.True((door.position - new Vector3(5, 4, 7)).magnitude < 0.01f);
   }
 
   [Fact]
@@ -227,6 +251,15 @@ public class JobTests {
     Host.Step(120);
     Assert.Equal("Test", SceneManager.GetActiveScene().name);
     Host.Step(10);
+    Assert.Equal("Level2", SceneManager.GetActiveScene().name);
+    // A gate without a light; its button, at the spawn, is let go for a frame at the reset.
+    World.Play(() => Host.Set(Scenes.Gate(new Vector3(0, 0, 4), "Level2", Scenes.Button(Vector3.zero).gameObject),
+                              "onLight", null));
+    World.UntilReset();
+    Host.Step(20);
+    Assert.True(World.Find<MeshRenderer>("Portal").enabled);
+    World.Hold("Vertical", 1, 60);
+    Host.Step(130);
     Assert.Equal("Level2", SceneManager.GetActiveScene().name);
   }
 
