@@ -16,7 +16,7 @@ public class ButtonTrigger : MonoBehaviour, ITrigger
     // Start is called before the first frame update
     void Start() {
         ResetHandler();
-        LevelLooper.AddResetHandler(new LevelLooper.ResetHandler(ResetHandler));
+        LevelLooper.AddResetHandler(ResetHandler);
     }
 
     // Update is called once per frame

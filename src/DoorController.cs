@@ -133,7 +133,7 @@ public class DoorController : MonoBehaviour
         _closedOrientation = transform.localRotation;
         _openOrientation = (_closedOrientation * Quaternion.Euler(_openRotation)).normalized;
 
-        LevelLooper.AddResetHandler(new LevelLooper.ResetHandler(HandleReset));
+        LevelLooper.AddResetHandler(HandleReset);
     }
 
     void Update()

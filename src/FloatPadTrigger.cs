@@ -33,7 +33,7 @@ public class FloatPadTrigger : MonoBehaviour {
     private void Start() {
         ResetHandler();
         _activation = GetComponent<ActivationController>();
-        LevelLooper.AddResetHandler(new LevelLooper.ResetHandler(ResetHandler));
+        LevelLooper.AddResetHandler(ResetHandler);
     }
 
     // Update is called once per frame
