@@ -18,8 +18,7 @@ public class BouncePadTrigger : MonoBehaviour {
     void Update() {
         // Animation, renderer and step height change only on the edge between states, not every
         // frame.
-        bool is_active = activation.isAllTriggersActive;
-        if(is_active) {
+        if(activation.isAllTriggersActive) {
             if(!isActive) {
                 anims.CrossFade("armed");
                 armedRender.enabled = true;

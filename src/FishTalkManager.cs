@@ -79,8 +79,7 @@ public class FishTalkManager : MonoBehaviour {
         if(aClips == null ||aClips.Length == 0) {
             return null;
         } else {
-            int i = Random.Range(0, aClips.Length);
-            return aClips[i];
+            return aClips[Random.Range(0, aClips.Length)];
         }
     }
 

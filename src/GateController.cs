@@ -4,7 +4,7 @@ using System.Collections;
 
 [RequireComponent(typeof(ActivationController))]
 public class GateController : MonoBehaviour {
-  [SerializeField] private UnityEngine.Light onLight;
+  [SerializeField] private Light onLight;
   [SerializeField] private ParticleSystem onParticles;
   [SerializeField] private Renderer[] onRenderers;
   [SerializeField] private Animation anims;

@@ -49,8 +49,7 @@ public class PhysicsReactions : MonoBehaviour {
 
   public void Boost(Vector3 aBoostVector, float aBoostDuration,
       float aDecayDuration) {
-    Boost_t boost = new Boost_t(aBoostVector, aBoostDuration, aDecayDuration);
-    pendingBoosts.Add(boost);
+    pendingBoosts.Add(new Boost_t(aBoostVector, aBoostDuration, aDecayDuration));
   }
 
   private void HandleBoosts() {
