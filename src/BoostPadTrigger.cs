@@ -57,15 +57,15 @@ public class BoostPadTrigger : MonoBehaviour {
     }
 
     public void OnTriggerEnter(Collider aCollider) {
-        PhysicsReactions h = aCollider.GetComponent<PhysicsReactions>();
-        if(h != null) {
+        PhysicsReactions reactions = aCollider.GetComponent<PhysicsReactions>();
+        if(reactions != null) {
             // When armed the boost fires at once; otherwise the object is queued and boosted on
             // the first frame the pad arms while it is still inside.
             if(activation.isAllTriggersActive) {
-                BoostObject(h);
+                BoostObject(reactions);
                 StartCoroutine(BoostEffectsCoroutine());
             } else {
-                pendingObjects.Add(h);
+                pendingObjects.Add(reactions);
             }
         }
     }
@@ -86,8 +86,8 @@ public class BoostPadTrigger : MonoBehaviour {
                 lerp = (Time.time - upStart) / upDur;
                 boostArrows.characterSpacing = Mathf.Lerp(-25, -10, lerp);
                 if(arrowsRender) {
-                    float softness = Mathf.Lerp(0.0f, 0.5f, lerp);
-                    arrowsRender.material.SetFloat(ShaderUtilities.ID_FaceDilate, softness);
+                    float dilate = Mathf.Lerp(0.0f, 0.5f, lerp);
+                    arrowsRender.material.SetFloat(ShaderUtilities.ID_FaceDilate, dilate);
                 }
             }
             float downStart = Time.time;
@@ -98,8 +98,8 @@ public class BoostPadTrigger : MonoBehaviour {
                 lerp = (Time.time - downStart) / downDur;
                 boostArrows.characterSpacing = Mathf.Lerp(-10, -25, lerp);
                 if(arrowsRender) {
-                    float softness = Mathf.Lerp(0.5f, 0, lerp);
-                    arrowsRender.material.SetFloat(ShaderUtilities.ID_FaceDilate, softness);
+                    float dilate = Mathf.Lerp(0.5f, 0, lerp);
+                    arrowsRender.material.SetFloat(ShaderUtilities.ID_FaceDilate, dilate);
                 }
             }
             // Snap to the exact resting values, since the last loop frame may not land on them.
@@ -111,9 +111,9 @@ public class BoostPadTrigger : MonoBehaviour {
         }
     }
     public void OnTriggerExit(Collider aCollider) {
-        PhysicsReactions h = aCollider.GetComponent<PhysicsReactions>();
-        if(h) {
-            pendingObjects.Remove(h);
+        PhysicsReactions reactions = aCollider.GetComponent<PhysicsReactions>();
+        if(reactions) {
+            pendingObjects.Remove(reactions);
         }
     }
     public void Update() {

@@ -38,10 +38,10 @@ public class BouncePadTrigger : MonoBehaviour {
         }
     }
 
-    void OnTriggerEnter(Collider collision) {
-        HandleCollider(collision);
+    void OnTriggerEnter(Collider aCollider) {
+        HandleCollider(aCollider);
     }
-    void OnTriggerStay(Collider collision) {
+    void OnTriggerStay(Collider aCollider) {
     }
     void HandleCollider(Collider aCollider) {
         // Only entry is handled, so a body already resting on the pad when it arms is not

@@ -10,7 +10,7 @@ public class ButtonTrigger : MonoBehaviour, ITrigger
     /// <summary>
     /// Count of colliders inside; the button stays pressed until the last one leaves.
     /// </summary>
-    protected int collideredObjects;
+    protected int collidingObjects;
     public bool isPressed { get; protected set; }
 
     // Start is called before the first frame update
@@ -23,9 +23,9 @@ public class ButtonTrigger : MonoBehaviour, ITrigger
     void Update() {
         
     }
-    void OnTriggerEnter(Collider collision) {
+    void OnTriggerEnter(Collider aCollider) {
         // Visuals and the down sound change only for the first body in.
-        if(collideredObjects == 0) {
+        if(collidingObjects == 0) {
             pressed.SetActive(true);
             normal.SetActive(false);
             isPressed = true;
@@ -33,16 +33,16 @@ public class ButtonTrigger : MonoBehaviour, ITrigger
                 audioSource.PlayOneShot(buttonDownClip);
             }
         }
-        collideredObjects++;
+        collidingObjects++;
     }
-    void OnTriggerExit(Collider other) {
+    void OnTriggerExit(Collider aCollider) {
         // A body counted before the last reset leaves nothing to take off.
-        if(collideredObjects == 0) {
+        if(collidingObjects == 0) {
             return;
         }
-        collideredObjects--;
+        collidingObjects--;
         // Only the last body out releases the button and plays the up sound.
-        if(collideredObjects == 0) {
+        if(collidingObjects == 0) {
             normal.SetActive(true);
             pressed.SetActive(false);
             isPressed = false;
@@ -59,7 +59,7 @@ public class ButtonTrigger : MonoBehaviour, ITrigger
     public void ResetHandler() {
         normal.SetActive(true);
         pressed.SetActive(false);
-        collideredObjects = 0;
+        collidingObjects = 0;
         isPressed = false;
     }
 }

@@ -50,10 +50,10 @@ public class LevelLooper : MonoBehaviour {
   /// A non-permanent bonus lasts only this loop, because ResetLoop restores loopSecs from
   /// loopSecsDefault.
   /// </summary>
-  public static void AddTime(float time, bool isPermanent) {
-    instance.loopSecs += time;
+  public static void AddTime(float aTime, bool isPermanent) {
+    instance.loopSecs += aTime;
     if (isPermanent) {
-      instance.loopSecsDefault += time;
+      instance.loopSecsDefault += aTime;
     }
   }
 

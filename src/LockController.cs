@@ -76,8 +76,8 @@ public class LockController : MonoBehaviour {
 
     if (lockAnims) {
       float parentScale = lockRender.transform.lossyScale.x;
-      float diff = 0.5f / parentScale;
-      lockAnims.transform.localScale = lockAnims.transform.localScale * diff;
+      float scaleFactor = 0.5f / parentScale;
+      lockAnims.transform.localScale = lockAnims.transform.localScale * scaleFactor;
     }
   }
 }

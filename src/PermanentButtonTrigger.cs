@@ -14,7 +14,7 @@ public class PermanentButtonTrigger : MonoBehaviour, ITrigger {
   public GameObject pressed;
 
   public bool isPressed { get; private set; }
-  private int collideredObjects = 0;
+  private int collidingObjects = 0;
   private ActivationController activation;
   private bool isActive;
 
@@ -52,7 +52,7 @@ public class PermanentButtonTrigger : MonoBehaviour, ITrigger {
 
         // Something already resting on the button when it becomes usable presses it without a new
         // trigger entry.
-        if (collideredObjects > 0) {
+        if (collidingObjects > 0) {
           pressed.SetActive(true);
           normal.SetActive(false);
 
@@ -65,14 +65,14 @@ public class PermanentButtonTrigger : MonoBehaviour, ITrigger {
     }
   }
 
-  void OnTriggerEnter(Collider collision) {
+  void OnTriggerEnter(Collider aCollider) {
     if (isPressed) {
       return;
     }
 
     // Counts overlapping colliders while not yet pressed, so a late activation can press the
     // button.
-    ++collideredObjects;
+    ++collidingObjects;
     if (isActive && !isPressed) {
       if (audioSource && buttonDownClip) {
         audioSource.PlayOneShot(buttonDownClip);
@@ -84,19 +84,19 @@ public class PermanentButtonTrigger : MonoBehaviour, ITrigger {
     }
   }
 
-  void OnTriggerExit(Collider other) {
+  void OnTriggerExit(Collider aCollider) {
     if (isPressed) {
       return;
     }
 
     // A body counted before the last reset leaves nothing to take off.
-    if (collideredObjects == 0) {
+    if (collidingObjects == 0) {
       return;
     }
 
-    --collideredObjects;
+    --collidingObjects;
     // While not pressed, this only restores the unpressed visuals of a usable or unusable button.
-    if (collideredObjects == 0) {
+    if (collidingObjects == 0) {
       normal.SetActive(isActive);
       pressed.SetActive(false);
       isPressed = false;
@@ -104,6 +104,6 @@ public class PermanentButtonTrigger : MonoBehaviour, ITrigger {
   }
 
   public void ResetHandler() {
-    collideredObjects = 0;
+    collidingObjects = 0;
   }
 }

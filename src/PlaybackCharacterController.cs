@@ -6,7 +6,7 @@ using ECM.Components;
 [RequireComponent (typeof(KeychainController))]
 public class PlaybackCharacterController : BaseCharacterController {
   private KeychainController _keychain;
-  private PlayerReactions anims;
+  private PlayerReactions reactions;
   public RecordedCharacterController.Record playbackRecord { get; set; }
   private bool pickup { get; set; }
   private bool wasPickup { get; set; }
@@ -15,7 +15,7 @@ public class PlaybackCharacterController : BaseCharacterController {
 
   public override void Awake() {
     base.Awake();
-    anims = GetComponent<PlayerReactions>();
+    reactions = GetComponent<PlayerReactions>();
     _keychain = GetComponent<KeychainController>();
   }
 
@@ -60,8 +60,8 @@ public class PlaybackCharacterController : BaseCharacterController {
 
   protected override void Animate()
   {
-    if (anims) {
-      anims.UpdateMovementAnims(movement.forwardSpeed, isJumping);
+    if (reactions) {
+      reactions.UpdateMovementAnims(movement.forwardSpeed, isJumping);
     }
   }
 
