@@ -106,8 +106,8 @@ public class LevelLooper : MonoBehaviour {
     }
 
     if (clones != null) {
-      foreach (PlaybackCharacterController cc in clones) {
-        Destroy(cc.gameObject);
+      foreach (PlaybackCharacterController clone in clones) {
+        Destroy(clone.gameObject);
       }
       clones.Clear();
     }
@@ -123,11 +123,11 @@ public class LevelLooper : MonoBehaviour {
     if (records.Count > 0) {
       foreach (RecordedCharacterController.Record r in records)
       {
-        PlaybackCharacterController cc
+        PlaybackCharacterController clone
             = Instantiate(playerClonePrefab, r.origin, transform.rotation);
-        if (cc) {
-          cc.playbackRecord = r;
-          clones.Add(cc);
+        if (clone) {
+          clone.playbackRecord = r;
+          clones.Add(clone);
         }
       }
     }
