@@ -32,14 +32,14 @@ public class RecordedCharacterController : BaseCharacterController {
   }
 
   private KeychainController keychain;
-  private PlayerReactions anims;
+  private PlayerReactions reactions;
   private InputDelta lastInput = new InputDelta();
 
   public Record inputRecord { get; private set; }
 
   public override void Awake() {
     base.Awake();
-    anims = GetComponent<PlayerReactions>();
+    reactions = GetComponent<PlayerReactions>();
     keychain = GetComponent<KeychainController>();
     inputRecord = new Record { origin = transform.position };
   }
@@ -69,8 +69,8 @@ public class RecordedCharacterController : BaseCharacterController {
   }
 
   protected override void Animate() {
-    if (anims) {
-      anims.UpdateMovementAnims(movement.forwardSpeed, isJumping);
+    if (reactions) {
+      reactions.UpdateMovementAnims(movement.forwardSpeed, isJumping);
     }
   }
 }
